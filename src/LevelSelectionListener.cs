@@ -180,8 +180,8 @@ public class LevelSelectionListener : MonoBehaviour {
 		switch(name)
 		{
 		case "1":
-			// Level n can be chosen when UnlockedLevels + 2 > n. With 0 unlocked, levels 1 and 2
-			// are open; with 3 unlocked, levels 1 to 4 are open.
+			// Level n can be chosen when UnlockedLevels + 2 > n. With 0 unlocked, only level 1
+			// is open; with 3 unlocked, levels 1 to 4 are open.
 			if(PlayerPrefs.GetInt("UnlockedLevels",0) + 2 > 1)
 			{
 				PlayerPrefs.SetInt("CurrentLevel",1);

@@ -24,12 +24,26 @@ public class MyCarControl : MonoBehaviour {
 		parkingProgress.SetActive (false);
 		spark = Resources.Load ("Spark") as GameObject;
 		Constants.totalParkings = 0;
+		Constants.isGameOver = false;
+		Constants.isParkingComplete = false;
+		Constants.GameStartTime = Constants.timePerLevel[PlayerPrefs.GetInt("CurrentLevel",0) - 1];
 	}
 
 	// Update is called once per frame
 	void Update () {
 
 		Respawn ();
+
+		// The level's time counts down while the game runs; at 0 the game ends as a time out.
+		if (!Constants.isGameOver && !Constants.isParkingComplete) {
+			Constants.GameStartTime -= Time.deltaTime;
+			if (Constants.GameStartTime <= 0) {
+				GameObject.FindGameObjectWithTag("MainCamera").SendMessage("StopCamera");
+				Constants.isGameOver = true;
+				Constants.gameOverReason = 0;
+				Invoke("GameOver",1);
+			}
+		}
 	}
 
 	private void OnTriggerStay(Collider collider)
@@ -87,6 +101,7 @@ public class MyCarControl : MonoBehaviour {
 		if (collision.gameObject.tag != "Ground" && !Constants.isGameOver){
 			// Sparks appear on any contact except the ground, but only while the game is running.
 			Instantiate (spark, collision.contacts [0].point, Quaternion.identity);
+			SendMessage ("PlayCollisionAudio");
 		}
 
 		if (collision.gameObject.tag == "Hurdle" && !Constants.isParkingComplete && !Constants.isGameOver) {
@@ -102,6 +117,7 @@ public class MyCarControl : MonoBehaviour {
 		GetComponent<Rigidbody> ().isKinematic = true;
 		Instantiate (Resources.Load ("Menu/LevelClearMenu"));
 		Constants.isParkingComplete = true;
+		SendMessage ("PlayWinningAudio");
 	}
 
 	private void GameOver()
@@ -110,6 +126,7 @@ public class MyCarControl : MonoBehaviour {
 		// later.
 		GetComponent<Rigidbody> ().isKinematic = true;
 		Constants.isGameOver = true;
+		SendMessage ("PlayFailAudio");
 		Invoke ("LoadFailMenu", 1);
 	}
 	private void LoadFailMenu()

@@ -15,8 +15,8 @@ public class RatingManager : MonoBehaviour {
 
 		if(gameObject.name.Contains("LevelClearMenu"))
 		{
-			// Reads as elapsed time as a percent of the level's time; for example, 70 out of 100
-			// gives 70, which earns 3 stars. Level n uses index n - 1.
+			// Reads the remaining time as a percent of the level's time; for example, 70 out of 100
+			// left gives 70, which earns 3 stars. Level n uses index n - 1.
 			finishTimePercentage = (Constants.GameStartTime / Constants.timePerLevel[PlayerPrefs.GetInt("CurrentLevel",0) - 1 ]) * 100;
 			if(finishTimePercentage > 60)
 			{
@@ -35,6 +35,10 @@ public class RatingManager : MonoBehaviour {
 				// Any completion earns at least one star.
 				Constants.starsPerLevel[index - 1] = 1;
 			}
+
+			// A cleared level counts as unlocked, which opens the next one.
+			if(PlayerPrefs.GetInt("UnlockedLevels",0) < index)
+				PlayerPrefs.SetInt("UnlockedLevels",index);
 
 			if(Constants.starsPerLevel[index - 1] > 0) stars[0].gameObject.SetActive(true);
 			if(Constants.starsPerLevel[index - 1] > 1) stars[1].gameObject.SetActive(true);
