@@ -20,7 +20,7 @@ public static class Game {
 	// The length of a frame, in seconds.
 	public const float Step = 0.1f;
 	public const string Help = "commands: click NAME | press, drag or release X Y | android | touch began, moved or ended X Y"
-		+ " | car X Z SPEED | enter, exit or hit NAME | wait SECONDS | show NAME | quit";
+		+ " | car X Z SPEED [TILT] | enter, exit or hit NAME | wait SECONDS | show NAME | quit";
 	// The triggers the car is in; each gets OnTriggerStay every frame.
 	static readonly List<GameObject> triggers = new List<GameObject>();
 
@@ -72,14 +72,13 @@ public static class Game {
 				var car = Find("Car");
 				car.transform.position = new Vector3(Number(words[1]), 0, Number(words[2]));
 				car.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, Number(words[3]));
+				if (words.Length > 4) car.transform.eulerAngles = new Vector3(0, 0, Number(words[4]));
 				break;
-			case "enter":
-				triggers.Add(Find(words[1]));
-				Find("Car").SendMessage("OnTriggerEnter", Find(words[1]).GetComponent<Collider>());
-				break;
-			case "exit":
-				triggers.Remove(Find(words[1]));
-				Find("Car").SendMessage("OnTriggerExit", Find(words[1]).GetComponent<Collider>());
+			case "enter": case "exit":
+				var trigger = Find(words[1]);
+				Find("Car").SendMessage(words[0] == "enter" ? "OnTriggerEnter" : "OnTriggerExit", trigger.GetComponent<Collider>());
+				if (words[0] == "enter") triggers.Add(trigger);
+				else triggers.Remove(trigger);
 				break;
 			case "hit":
 				var other = Find(words[1]);

@@ -221,11 +221,16 @@ namespace UnityEngine {
 			if (!awake) { awake = true; Call("Awake"); }
 		}
 
+		// As in the engine, an exception in a script is printed and the frame goes on.
 		internal bool Call (string methodName, object value = null) {
 			var method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			if (method == null) return false;
-			var result = method.Invoke(this, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : new[] { value }, null);
-			if (result is IEnumerator routine) StartCoroutine(routine);
+			try {
+				var result = method.Invoke(this, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : new[] { value }, null);
+				if (result is IEnumerator routine) StartCoroutine(routine);
+			} catch (Exception e) {
+				Engine.Print(GetType().Name + "." + methodName + ": " + e.GetType().Name + ": " + e.Message);
+			}
 			return true;
 		}
 	}

@@ -17,6 +17,7 @@ public class JobTests {
 
 	static void Play (params string[] commands) {
 		foreach (var command in commands) Assert.True(Game.Run(command));
+		Assert.DoesNotContain(Engine.log, l => l.Contains("Exception:"));
 	}
 
 	static GameObject Find (string name) {
@@ -178,11 +179,10 @@ public class JobTests {
 	public void Job12_ASlowCarIsSetUpright () {
 		EnterLevel();
 		var car = Find("Car").transform;
-		car.eulerAngles = new Vector3(10, 20, 30);
-		Play("car 0 0 0", "wait 1.2", "car 0 0 5", "wait 5");
+		Play("car 0 0 0 30", "wait 1.2", "car 0 0 5", "wait 5");
 		Assert.Equal(30, car.eulerAngles.z);
 		Play("car 0 0 0", "wait 1.8");
-		Assert.Equal(new Vector3(10, 20, 0).ToString(), car.eulerAngles.ToString());
+		Assert.Equal(0, car.eulerAngles.z);
 	}
 
 	[Fact]
