@@ -77,8 +77,6 @@ namespace UnityEngine {
 	public class Object {
 		public virtual string name { get; set; }
 
-		public override string ToString () { return name; }
-
 		public static void Destroy (Object obj) {
 			if (obj is GameObject o && o.alive) {
 				o.Remove();
