@@ -13,6 +13,8 @@ public class LevelSelectionListener : MonoBehaviour {
 	private bool mousePress;
 	private Vector2 initialMousePosition;
 	private string selectedName;
+	// The frame whose input has been read; Back and Next both carry this script.
+	private static int inputFrame = -1;
 
 	// Use this for initialization
 	private void Start () {
@@ -37,6 +39,12 @@ public class LevelSelectionListener : MonoBehaviour {
 
 	// Update is called once per frame
 	private void Update () {
+
+		// The first listener to update reads the frame's input, so a drag spins the selector once
+		// and a release starts a level once.
+		if(inputFrame == Time.frameCount)
+			return;
+		inputFrame = Time.frameCount;
 
 		// Only Android reads touches; every other platform, including the editor, reads the mouse.
 		if(Application.platform == RuntimePlatform.Android)
@@ -114,6 +122,8 @@ public class LevelSelectionListener : MonoBehaviour {
 				{
 					LevelObjectClicked(hit.transform.name);
 				}
+				// The press ends here, so a later press elsewhere cannot release onto this level.
+				selectedName = string.Empty;
 			}
 			
 			if(Input.GetTouch(i).phase == TouchPhase.Moved)
@@ -156,6 +166,7 @@ public class LevelSelectionListener : MonoBehaviour {
 			{
 				LevelObjectClicked(hit.transform.name);
 			}
+			selectedName = string.Empty;
 		}
 		
 		if(mousePress)

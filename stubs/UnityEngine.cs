@@ -268,6 +268,7 @@ namespace UnityEngine {
 
 	public static class Time {
 		public static float deltaTime;
+		public static int frameCount { get { return Engine.frameCount; } }
 	}
 
 	public static class Resources {

@@ -79,11 +79,11 @@ public class JobTests {
 	public void Job05_DraggingSpinsTheSelector () {
 		Play("click PlayButton", "press 0 5", "drag 2 5");
 		var body = Find("Selector").GetComponent<Rigidbody>();
-		// Back and Next each carry the listener, so each frame's torque is added twice:
+		// Back and Next each carry the listener, yet each frame's torque is added once:
 		// (previous x - x) * deltaTime for the mouse, -deltaX * 15 * deltaTime for a touch.
-		Assert.Equal(2 * -2 * Game.Step, body.angularVelocity.y, 4);
+		Assert.Equal(-2 * Game.Step, body.angularVelocity.y, 4);
 		Play("release 2 5", "android", "touch began 0 5", "touch moved 3 5");
-		Assert.Equal(2 * (-2 - 3 * 15) * Game.Step, body.angularVelocity.y, 4);
+		Assert.Equal((-2 - 3 * 15) * Game.Step, body.angularVelocity.y, 4);
 	}
 
 	[Fact]
