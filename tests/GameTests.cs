@@ -7,11 +7,11 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test for each job of shared/JOBS.md, numbered as there, played through the example's scenes.
+/// One test for each thing the game does, played through the example's scenes.
 /// </summary>
-public class JobTests {
+public class GameTests {
 
-	public JobTests () {
+	public GameTests () {
 		Game.Start();
 	}
 
@@ -35,21 +35,21 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job01_PlayReplacesTheMainMenuByTheLevelSelection () {
+	public void PlayReplacesTheMainMenuByTheLevelSelection () {
 		Play("click PlayButton");
 		Assert.Null(GameObject.FindGameObjectWithTag("MainMenu"));
 		Assert.NotNull(GameObject.FindGameObjectWithTag("LevelSelection"));
 	}
 
 	[Fact]
-	public void Job02_EachLinkButtonOpensItsAddress () {
+	public void EachLinkButtonOpensItsAddress () {
 		Play("click RateUsButton", "click MoreAppsButton", "click PrivacyButton");
 		Assert.Equal(new[] { "open market://details?id=com.example.parkinggame", "open market://search?q=pub:Sample+Studio",
 			"open http://studio.example/privacy.html" }, Engine.log.Where(l => l.StartsWith("open ")));
 	}
 
 	[Fact]
-	public void Job03_MusicMutesUnmutesAndWakesMuted () {
+	public void MusicMutesUnmutesAndWakesMuted () {
 		Play("click MusicButton");
 		var button = Find("MusicButton").GetComponent<UIButton>();
 		Assert.Equal(0, AudioListener.volume);
@@ -66,7 +66,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job04_FirstStartSelectsLevelOne () {
+	public void FirstStartSelectsLevelOne () {
 		Play("click PlayButton");
 		Assert.Equal(1, PlayerPrefs.GetInt("CurrentLevel", 0));
 		Assert.Equal(1, Constants.selectedLevel);
@@ -76,7 +76,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job05_DraggingSpinsTheSelector () {
+	public void DraggingSpinsTheSelector () {
 		Play("click PlayButton", "press 0 5", "drag 2 5");
 		var body = Find("Selector").GetComponent<Rigidbody>();
 		// Back and Next each carry the listener, yet each frame's torque is added once:
@@ -87,7 +87,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job06_ChoosingAnOpenLevelStartsIt () {
+	public void ChoosingAnOpenLevelStartsIt () {
 		PlayerPrefs.SetInt("UnlockedLevels", 1);
 		Constants.scenetoload = 0;
 		Play("click PlayButton", "press 3 0", "release 3 0", "press 2 0", "release 1 0");
@@ -103,7 +103,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job07_BackReturnsAndNextStartsTheCurrentLevel () {
+	public void BackReturnsAndNextStartsTheCurrentLevel () {
 		Play("click PlayButton", "click BackButton");
 		Assert.NotNull(GameObject.FindGameObjectWithTag("MainMenu"));
 		Assert.Null(GameObject.FindGameObjectWithTag("LevelSelection"));
@@ -113,7 +113,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job08_LoadingShowsProgressThenTheLevel () {
+	public void LoadingShowsProgressThenTheLevel () {
 		Play("click PlayButton", "click NextButton", "wait 0.1");
 		Assert.Equal("25%", Find("Progress").GetComponent<UILabel>().text);
 		Assert.Equal(0.25f, Find("Bar").GetComponent<UISprite>().fillAmount);
@@ -124,7 +124,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job09_ParkingCompletesOnlyCloseAndSlow () {
+	public void ParkingCompletesOnlyCloseAndSlow () {
 		EnterLevel();
 		var progress = Find("ParkingProgress");
 		var slider = progress.GetComponent<Slider>();
@@ -145,7 +145,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job10_AnAccidentStopsTheCameraAndFailsOnce () {
+	public void AnAccidentStopsTheCameraAndFailsOnce () {
 		EnterLevel();
 		var camera = Find("MainCamera").transform;
 		Play("car 1 0 0", "hit Hurdle", "hit Hurdle", "car 9 9 0");
@@ -166,7 +166,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job11_ContactsSparkCheckPointsAndPickupsGo () {
+	public void ContactsSparkCheckPointsAndPickupsGo () {
 		EnterLevel();
 		Play("hit Ground", "hit Hurdle", "hit Hurdle", "enter CheckPoint", "enter Lights");
 		Assert.Equal(1, Count("instantiated Spark(Clone)"));
@@ -176,7 +176,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job12_ASlowCarIsSetUpright () {
+	public void ASlowCarIsSetUpright () {
 		EnterLevel();
 		var car = Find("Car").transform;
 		Play("car 0 0 0 30", "wait 1.2", "car 0 0 5", "wait 5");
@@ -186,7 +186,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job13_TheLevelTimesOut () {
+	public void TheLevelTimesOut () {
 		EnterLevel();
 		Play("wait 59");
 		Assert.False(Constants.isGameOver);
@@ -198,7 +198,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job14_ClearingRatesByTimeLeftAndUnlocks () {
+	public void ClearingRatesByTimeLeftAndUnlocks () {
 		EnterLevel();
 		Play("enter ParkingLot", "car 0 19 2", "wait 0.2");
 		Assert.Equal(3, Constants.starsPerLevel[0]);
@@ -216,7 +216,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job15_FailingZeroesTheStarsAndNamesTheAccident () {
+	public void FailingZeroesTheStarsAndNamesTheAccident () {
 		Constants.starsPerLevel[0] = 3;
 		EnterLevel();
 		Play("hit Hurdle", "wait 2.5");
@@ -227,7 +227,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job16_TheExitDialogQuitsOrCloses () {
+	public void TheExitDialogQuitsOrCloses () {
 		Assert.False(Game.Run("click Quit"));
 		Assert.Equal(1, Count("quit"));
 		Game.Start();
@@ -237,7 +237,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job17_TheLightsFlash () {
+	public void TheLightsFlash () {
 		EnterLevel();
 		var light1 = Find("Light1").GetComponent<Light>();
 		var seen = Enumerable.Range(0, 12).Select(i => {
@@ -250,7 +250,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job18_EachSoundPlaysAloneAtPitchOne () {
+	public void EachSoundPlaysAloneAtPitchOne () {
 		EnterLevel();
 		Find("Car").GetComponent<AudioSource>().pitch = 2;
 		Play("hit Hurdle", "wait 1.5");
