@@ -14,7 +14,7 @@ public static class Constants {
 	public static bool isParkingComplete;
 	public static bool isGameOver;
 	// The time left in the level, in seconds.
-	public static float GameStartTime;
+	public static float timeLeft;
 	// The time in seconds for each of the 40 levels; level n uses index n - 1.
 	public static float[] timePerLevel = Enumerable.Repeat(60f, 40).ToArray();
 	public static int[] starsPerLevel = new int[40];

@@ -11,7 +11,7 @@ public class LevelSelectionListener : MonoBehaviour {
 	public AudioSource swipe;
 	public Transform levelSelectionObject;
 	private bool mousePress;
-	private Vector2 initialMousePosition;
+	private Vector2 previousMousePosition;
 	private string selectedName;
 	// The frame whose input has been read; Back and Next both carry this script.
 	private static int inputFrame = -1;
@@ -19,7 +19,7 @@ public class LevelSelectionListener : MonoBehaviour {
 	// Use this for initialization
 	private void Start () {
 		mousePress = false;
-		initialMousePosition = new Vector2 ();
+		previousMousePosition = new Vector2 ();
 		selectedName = string.Empty;
 		// A stored CurrentLevel of 0 means no level has been played yet, so it is replaced by
 		// level 1 and written back.
@@ -173,12 +173,12 @@ public class LevelSelectionListener : MonoBehaviour {
 		{
 			// Rotation follows the mouse movement since the last frame; unlike the touch path
 			// there is no factor of 15 and the sign comes from previous minus current x.
-			levelSelectionObject.GetComponent<Rigidbody>().AddRelativeTorque(Vector3.up * (initialMousePosition.x - Input.mousePosition.x) *  Time.deltaTime,ForceMode.Impulse);
+			levelSelectionObject.GetComponent<Rigidbody>().AddRelativeTorque(Vector3.up * (previousMousePosition.x - Input.mousePosition.x) *  Time.deltaTime,ForceMode.Impulse);
 		}
 		
 		// Stored every frame, even when no button is held, so the first drag frame uses a fresh
 		// delta.
-		initialMousePosition = Input.mousePosition;
+		previousMousePosition = Input.mousePosition;
 	}
 	#endregion
 

@@ -26,7 +26,7 @@ public class MyCarControl : MonoBehaviour {
 		Constants.totalParkings = 0;
 		Constants.isGameOver = false;
 		Constants.isParkingComplete = false;
-		Constants.GameStartTime = Constants.timePerLevel[PlayerPrefs.GetInt("CurrentLevel",0) - 1];
+		Constants.timeLeft = Constants.timePerLevel[PlayerPrefs.GetInt("CurrentLevel",0) - 1];
 	}
 
 	// Update is called once per frame
@@ -36,8 +36,8 @@ public class MyCarControl : MonoBehaviour {
 
 		// The level's time counts down while the game runs; at 0 the game ends as a time out.
 		if (!Constants.isGameOver && !Constants.isParkingComplete) {
-			Constants.GameStartTime -= Time.deltaTime;
-			if (Constants.GameStartTime <= 0) {
+			Constants.timeLeft -= Time.deltaTime;
+			if (Constants.timeLeft <= 0) {
 				GameObject.FindGameObjectWithTag("MainCamera").SendMessage("StopCamera");
 				Constants.isGameOver = true;
 				Constants.gameOverReason = 0;
