@@ -1,4 +1,4 @@
-// The start: a console host that plays the engine's part on the stand-ins of stubs/. It registers the
+// A console host that plays the engine's part on the stand-ins of stubs/. It registers the
 // plainest scenes and prefabs, joined to the scripts as the editor would, then takes typed commands,
 // one a line, each an event the engine delivers followed by at least one frame.
 using System;
